@@ -156,7 +156,7 @@ namespace RandomExtractionOrder
             {
                 // After a failed patch, everything is unpatched and Instance is cleared. Every
                 // prefix then falls through to its null path and lets native code run.
-                harmony.UnpatchSelf();
+                harmony.UnpatchAll(Id);
                 Instance = null;
                 Logger.LogError($"Patches could not be installed; vanilla behavior retained. {ex}");
             }
@@ -164,7 +164,7 @@ namespace RandomExtractionOrder
 
         private void OnDestroy()
         {
-            harmony?.UnpatchSelf();
+            harmony?.UnpatchAll(Id);
             if (Instance == this) Instance = null;
         }
 
