@@ -84,7 +84,7 @@ public class RoundDirector : MonoBehaviour
 
     private void LateUpdate()
     {
-        if (LevelGenerator.Instance.Generated) extractionPointsFetched = true;
+        if (!extractionPointsFetched && LevelGenerator.Instance.Generated) extractionPointsFetched = true;
     }
 
     internal void Register(ExtractionPoint point) => extractionPointList.Add(point.gameObject);
