@@ -20,14 +20,14 @@ public static class GameScene
 
         GameObject main = Page(MenuPageIndex.Main, typeof(MenuPageMain));
         GameObject discord = Child("Discord Button", main);
-        Child("Image", Child("Animation", discord)).AddComponent<Image>().sprite = new Sprite { name = "Discord" };
+        Child("Image", Child("Animation", discord)).AddComponent<Image>().sprite = new Sprite();
         main.GetComponent<MenuPageMain>().discordButton = discord;
 
         GameObject lobby = Page(MenuPageIndex.Lobby, typeof(MenuPageLobby));
         GameObject startButton = Child("Start Button", lobby);
         TextMeshProUGUI text = Child("Text", startButton).AddComponent<TextMeshProUGUI>();
         text.text = "START GAME";
-        text.font = new TMP_FontAsset { name = "Menu Font" };
+        text.font = new TMP_FontAsset();
         text.fontSharedMaterial = new Material(new Shader("TextMeshPro/Distance Field", "_FaceColor", "_GlowColor"));
         text.fontStyle = FontStyles.Bold;
         lobby.GetComponent<MenuPageLobby>().startButton = startButton;

@@ -27,7 +27,6 @@ namespace UnityEngine
         public Material(Shader shader)
         {
             this.shader = shader;
-            name = shader.name;
         }
 
         /// <summary>
@@ -35,7 +34,6 @@ namespace UnityEngine
         /// </summary>
         public Material(Material source) : this(source.shader)
         {
-            name = source.name;
             keywords.UnionWith(source.keywords);
             foreach (KeyValuePair<string, object> value in source.values) values[value.Key] = value.Value;
         }

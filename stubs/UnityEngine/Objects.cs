@@ -31,7 +31,7 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Copies a GameObject with its components and children, at the position, under the parent.
+        /// Copies a GameObject with its children, at the position, under the parent.
         /// </summary>
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
@@ -118,8 +118,6 @@ namespace UnityEngine
         {
             var copy = new GameObject(name + "(Clone)", transform.GetType()) { layer = layer, activeSelf = activeSelf };
             copy.transform.SetParent(parent);
-            foreach (Component component in components)
-                if (component != transform) copy.Attach(component.Clone());
             foreach (Transform child in transform)
                 child.gameObject.Copy(copy.transform).transform.position = child.position;
             return copy;
@@ -147,8 +145,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
-
-        internal virtual Component Clone() => (Component)MemberwiseClone();
 
         internal override void Release()
         {
@@ -207,13 +203,6 @@ namespace UnityEngine
             awoken = true;
             live.Add(this);
             Send("Awake");
-        }
-
-        internal override Component Clone()
-        {
-            var copy = (MonoBehaviour)base.Clone();
-            copy.awoken = copy.started = false;
-            return copy;
         }
 
         internal override void Release()

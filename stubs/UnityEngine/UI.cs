@@ -29,7 +29,7 @@ namespace UnityEngine.UI
     public class Graphic : MonoBehaviour
     {
         public bool raycastTarget = true;
-        public Color color = Color.white;
+        public Color color;
     }
 
     public class Image : Graphic
@@ -40,16 +40,16 @@ namespace UnityEngine.UI
 
     public class Selectable : MonoBehaviour
     {
-        public enum Transition { None, ColorTint }
+        public enum Transition { None }
 
         public Graphic targetGraphic;
-        public Transition transition = Transition.ColorTint;
-        public Navigation navigation = new Navigation { mode = Navigation.Mode.Automatic };
+        public Transition transition;
+        public Navigation navigation;
     }
 
     public struct Navigation
     {
-        public enum Mode { None, Automatic }
+        public enum Mode { None }
 
         public Mode mode;
     }
@@ -68,7 +68,7 @@ namespace TMPro
 {
     public enum FontStyles { Normal, Bold }
 
-    public enum TextAlignmentOptions { TopLeft, Center }
+    public enum TextAlignmentOptions { Center }
 
     public sealed class TMP_FontAsset : Object
     {
@@ -79,7 +79,7 @@ namespace TMPro
         public string text;
         public TMP_FontAsset font;
         public Material fontSharedMaterial;
-        public float fontSize = 36f;
+        public float fontSize;
         public FontStyles fontStyle;
         public TextAlignmentOptions alignment;
         public bool extraPadding;

@@ -38,9 +38,9 @@ namespace UnityEngine
         public override string ToString() => System.FormattableString.Invariant($"({x:F2}, {y:F2}, {z:F2})");
     }
 
+    // Rotations are only passed on here.
     public struct Quaternion
     {
-        public float x, y, z, w;
     }
 
     public struct Color
