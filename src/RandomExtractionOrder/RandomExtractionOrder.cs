@@ -121,14 +121,13 @@ namespace RandomExtractionOrder
         private Room publishedRoom;
 
         /// <summary>
-        /// These refs read and write private game fields by name. QuotaReady reads
-        /// extractionPointsFetched.
+        /// These refs read and write private game fields by name.
         /// </summary>
         private static readonly AccessTools.FieldRef<RoundDirector, List<GameObject>> PointList =
             AccessTools.FieldRefAccess<RoundDirector, List<GameObject>>("extractionPointList");
         private static readonly AccessTools.FieldRef<RoundDirector, bool> PointActive =
             AccessTools.FieldRefAccess<RoundDirector, bool>("extractionPointActive");
-        private static readonly AccessTools.FieldRef<RoundDirector, bool> QuotaReady =
+        private static readonly AccessTools.FieldRef<RoundDirector, bool> PointsFetched =
             AccessTools.FieldRefAccess<RoundDirector, bool>("extractionPointsFetched");
         private static readonly AccessTools.FieldRef<ExtractionPoint, ExtractionPoint.State> PointState =
             AccessTools.FieldRefAccess<ExtractionPoint, ExtractionPoint.State>("currentState");
@@ -393,7 +392,7 @@ namespace RandomExtractionOrder
             if (order != null) return true;
             // Returns false every frame until the level is generated and the round's point list
             // has been fetched.
-            if (!LevelGenerator.Instance.Generated || round == null || !QuotaReady(round)) return false;
+            if (!LevelGenerator.Instance.Generated || round == null || !PointsFetched(round)) return false;
 
             var generated = new List<ExtractionPoint>();
             foreach (GameObject listedPoint in PointList(round))
