@@ -11,6 +11,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Reflection.Emit;
 using BepInEx;
 using BepInEx.Configuration;
 using ExitGames.Client.Photon;
@@ -582,19 +583,19 @@ namespace RandomExtractionOrder
         /// unpatches everything. The inserted call takes the loaded int off the stack and pushes
         /// the adjusted count.
         /// </summary>
-        private static System.Collections.Generic.IEnumerable<CodeInstruction> Transpiler(
-            System.Collections.Generic.IEnumerable<CodeInstruction> instructions)
+        private static IEnumerable<CodeInstruction> Transpiler(
+            IEnumerable<CodeInstruction> instructions)
         {
             var countField = AccessTools.Field(typeof(LevelGenerator), "ExtractionAmount");
-            var list = new System.Collections.Generic.List<CodeInstruction>(instructions);
-            int loadIndex = list.FindIndex(instruction => instruction.opcode == System.Reflection.Emit.OpCodes.Ldfld &&
+            var list = new List<CodeInstruction>(instructions);
+            int loadIndex = list.FindIndex(instruction => instruction.opcode == OpCodes.Ldfld &&
                                                           Equals(instruction.operand, countField));
-            if (loadIndex < 0 || list.FindIndex(loadIndex + 1, instruction => instruction.opcode == System.Reflection.Emit.OpCodes.Ldfld &&
+            if (loadIndex < 0 || list.FindIndex(loadIndex + 1, instruction => instruction.opcode == OpCodes.Ldfld &&
                                                                              Equals(instruction.operand, countField)) >= 0)
                 throw new InvalidOperationException("Could not locate the native extraction room count.");
 
             list.Insert(loadIndex + 1, new CodeInstruction(
-                System.Reflection.Emit.OpCodes.Call,
+                OpCodes.Call,
                 AccessTools.Method(typeof(Plugin), nameof(Plugin.MapExtractionCount))));
             return list;
         }
