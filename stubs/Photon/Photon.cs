@@ -50,6 +50,6 @@ namespace Photon.Pun
     {
         private static int allocated;
 
-        public int ViewID { get; set; } = ++allocated;
+        public int ViewID { get; } = ++allocated;
     }
 }
